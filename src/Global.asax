@@ -1,0 +1,1 @@
+<%@ Application Inherits="SOLRELIN.MvcApplication" Language="C#" %>

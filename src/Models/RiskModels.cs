@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace SOLRELIN.Models
+{
+    // The seed numbers these rows itself, so their keys are not store-generated.
+    public class Observable
+    {
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int Id { get; set; }
+        public string Node { get; set; }
+    }
+
+    public class RiskElement
+    {
+        public RiskElement()
+        {
+            Observables = new HashSet<Observable>();
+        }
+
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int Id { get; set; }
+        public string Node { get; set; }
+        public string Type { get; set; }
+        public virtual ICollection<Observable> Observables { get; set; }
+    }
+
+    public class RiskEvidence
+    {
+        public RiskEvidence()
+        {
+            Observables = new HashSet<Observable>();
+        }
+
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int Id { get; set; }
+        public string Node { get; set; }
+        public string RatioType { get; set; }
+        public virtual ICollection<Observable> Observables { get; set; }
+    }
+
+    public class RiskFactor
+    {
+        public RiskFactor()
+        {
+            RiskEvidences = new HashSet<RiskEvidence>();
+            Sources = new HashSet<RiskElement>();
+        }
+
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int Id { get; set; }
+        public string Node { get; set; }
+        public string AssociationType { get; set; }
+        public virtual ICollection<RiskEvidence> RiskEvidences { get; set; }
+        public virtual RiskElement Target { get; set; }
+        public virtual ICollection<RiskElement> Sources { get; set; }
+    }
+}

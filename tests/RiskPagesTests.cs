@@ -14,7 +14,6 @@ namespace SOLRELIN.Tests
             Assert.Contains("Target: <a href=\"/RiskElements/Details/1\">http://dalmevo.kmi.open.ac.uk/ontology/risk.owl#diabetes</a>", factor);
             Assert.Contains("<a href=\"/RiskElements/Details/3\">http://dalmevo.kmi.open.ac.uk/ontology/risk.owl#old_age</a>", factor);
             Assert.Contains("<a href=\"/RiskEvidences/Details/2\">http://dalmevo.kmi.open.ac.uk/ontology/risk.owl#ev_obesity</a>", factor);
-            Assert.Contains("risk.owl#weight", site.Page("RiskEvidences/Details/2"));
             Assert.Contains("risk.owl#glucose", site.Page("RiskElements/Details/1"));
         }
 

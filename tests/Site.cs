@@ -14,6 +14,18 @@ namespace SOLRELIN.Tests
             BaseAddress = new Uri("http://127.0.0.1:8080/")
         };
 
+        public static Site LogIn(string userName, string password = "123456")
+        {
+            var site = new Site();
+            site.Post("Account/Login", "userName", userName, "password", password);
+            return site;
+        }
+
+        public string Link(string token)
+        {
+            return Post("Patients/Create", "Token", token);
+        }
+
         public HttpStatusCode Status(string url)
         {
             return client.GetAsync(url).Result.StatusCode;

@@ -8,10 +8,8 @@ namespace SOLRELIN.Models
 {
     public class DalmevoRestFull
     {
-        /// <summary>
-        /// Asks DALMEVO's patient service for the patient a token was issued for: its UserName, Email and
-        /// GraphName, or null when DALMEVO does not know the token.
-        /// </summary>
+        // Asks DALMEVO's patient service for the patient a token was issued for: its UserName, Email and
+        // GraphName, or null when DALMEVO does not know the token.
         public Patient validateToken(string token)
         {
             try

@@ -6,10 +6,8 @@ using VDS.RDF.Query;
 
 namespace SOLRELIN.Models
 {
-    /// <summary>
-    /// Reads DALMEVO's risk repository through its SPARQL endpoint. Nodes are the resources' URIs,
-    /// and Type, RatioType and AssociationType the URIs of their types.
-    /// </summary>
+    // Reads DALMEVO's risk repository through its SPARQL endpoint. Nodes are the resources' URIs,
+    // and Type, RatioType and AssociationType the URIs of their types.
     public class DalmevoRiskRepository
     {
         internal static SparqlResultSet Query(SparqlParameterizedString query)

@@ -6,12 +6,7 @@ namespace SOLRELIN.Models
 {
     public class ApplicationUser : IdentityUser
     {
-        public ApplicationUser()
-        {
-            Patients = new HashSet<Patient>();
-        }
-
-        public virtual ICollection<Patient> Patients { get; set; }
+        public virtual ICollection<Patient> Patients { get; set; } = new HashSet<Patient>();
     }
 
     public class ApplicationDbContext : IdentityDbContext<ApplicationUser>

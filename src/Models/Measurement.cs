@@ -7,10 +7,8 @@ using VDS.RDF.Query;
 
 namespace SOLRELIN.Models
 {
-    /// <summary>
-    /// The dated values recorded for one measurement node in a patient's graph in DALMEVO, in date order.
-    /// A bound left at default(DateTime) does not limit the dates.
-    /// </summary>
+    // The dated values recorded for one measurement node in a patient's graph in DALMEVO, in date order.
+    // A bound left at default(DateTime) does not limit the dates.
     public class Measurement
     {
         public Measurement(Patient patient, string measurementNode, DateTime from, DateTime to)

@@ -4,17 +4,12 @@ namespace SOLRELIN.Models
 {
     public class Patient
     {
-        public Patient()
-        {
-            AttachedExperts = new HashSet<ApplicationUser>();
-        }
-
         public int Id { get; set; }
         public string UserName { get; set; }
         public string Email { get; set; }
         public string Token { get; set; }
         public string GraphName { get; set; }
-        public virtual ICollection<ApplicationUser> AttachedExperts { get; set; }
+        public virtual ICollection<ApplicationUser> AttachedExperts { get; set; } = new HashSet<ApplicationUser>();
     }
 
     public class MeasurementBinding

@@ -13,46 +13,30 @@ namespace SOLRELIN.Models
 
     public class RiskElement
     {
-        public RiskElement()
-        {
-            Observables = new HashSet<Observable>();
-        }
-
         [DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Id { get; set; }
         public string Node { get; set; }
         public string Type { get; set; }
-        public virtual ICollection<Observable> Observables { get; set; }
+        public virtual ICollection<Observable> Observables { get; set; } = new HashSet<Observable>();
     }
 
     public class RiskEvidence
     {
-        public RiskEvidence()
-        {
-            Observables = new HashSet<Observable>();
-        }
-
         [DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Id { get; set; }
         public string Node { get; set; }
         public string RatioType { get; set; }
-        public virtual ICollection<Observable> Observables { get; set; }
+        public virtual ICollection<Observable> Observables { get; set; } = new HashSet<Observable>();
     }
 
     public class RiskFactor
     {
-        public RiskFactor()
-        {
-            RiskEvidences = new HashSet<RiskEvidence>();
-            Sources = new HashSet<RiskElement>();
-        }
-
         [DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Id { get; set; }
         public string Node { get; set; }
         public string AssociationType { get; set; }
-        public virtual ICollection<RiskEvidence> RiskEvidences { get; set; }
+        public virtual ICollection<RiskEvidence> RiskEvidences { get; set; } = new HashSet<RiskEvidence>();
         public virtual RiskElement Target { get; set; }
-        public virtual ICollection<RiskElement> Sources { get; set; }
+        public virtual ICollection<RiskElement> Sources { get; set; } = new HashSet<RiskElement>();
     }
 }

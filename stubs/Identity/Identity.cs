@@ -101,12 +101,7 @@ namespace Microsoft.AspNet.Identity
             {
                 return new IdentityResult();
             }
-            var salt = new byte[16];
-            using (var random = RandomNumberGenerator.Create())
-            {
-                random.GetBytes(salt);
-            }
-            user.PasswordHash = Hash(password, salt);
+            user.PasswordHash = Hash(password, Guid.NewGuid().ToByteArray());
             db.Set<TUser>().Add(user);
             db.SaveChanges();
             return new IdentityResult { Succeeded = true };
@@ -130,7 +125,7 @@ namespace Microsoft.AspNet.Identity
             return user;
         }
 
-        // PBKDF2 of the password, stored after its salt.
+        // PBKDF2 of the password, stored after its random 16-byte salt.
         private static string Hash(string password, byte[] salt)
         {
             using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, 10000))

@@ -54,5 +54,25 @@ namespace SOLRELIN.Tests
             Assert.Equal(HttpStatusCode.BadRequest, medExp.Status("Patients/Details"));
             Assert.Equal(HttpStatusCode.NotFound, Site.LogIn("Admin").Status("Patients/Details?username=mlopez"));
         }
+
+        [Fact]
+        public void Measurement_lists_the_patients_own_values_in_date_order()
+        {
+            Site medExp = Site.LogIn("MedExp");
+            medExp.Link(Jsmith);
+            medExp.Link(Mlopez);
+            string jsmith = medExp.Page("Patients/Measurement?username=jsmith&measurementName=Weight");
+            string mlopez = medExp.Page("Patients/Measurement?username=mlopez&measurementName=Weight");
+            Assert.Matches("2023-11-20</td><td>101.2[\\s\\S]*2024-03-02</td><td>97.5", jsmith);
+            Assert.Matches("2024-01-10</td><td>64.0[\\s\\S]*2024-05-28</td><td>66.3", mlopez);
+            Assert.DoesNotContain("101.2", mlopez);
+        }
+
+        [Fact]
+        public void Measurement_of_a_patient_not_linked_is_404()
+        {
+            Site.LogIn("MedExp").Link(Mlopez);
+            Assert.Equal(HttpStatusCode.NotFound, Site.LogIn("Admin").Status("Patients/Measurement?username=mlopez&measurementName=Weight"));
+        }
     }
 }

@@ -12,7 +12,7 @@ fi
 mkdir -p src/App_Data
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 dotnet stubs/Dalmevo/bin/Debug/net10.0/Dalmevo.dll stubs/Dalmevo/dalmevo.trig &
-until curl -s -o /dev/null http://127.0.0.1:8097/patient; do sleep 1; done
+for i in $(seq 60); do curl -s -o /dev/null http://127.0.0.1:8097/patient && break; sleep 1; done
 fastcgi-mono-server4 /applications=/:"$PWD/src/" /socket=tcp:127.0.0.1:9000 &
 nginx -p "$PWD/" -c nginx.conf &
 if [ "$1" != test ]; then

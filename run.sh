@@ -17,6 +17,7 @@ fastcgi-mono-server4 /applications=/:"$PWD/src/" /socket=tcp:127.0.0.1:9000 &
 nginx -p "$PWD/" -c nginx.conf &
 if [ "$1" != test ]; then
     wait
+    exit
 fi
 for i in $(seq 120); do curl -sf -o /dev/null http://127.0.0.1:8080/RiskElements && break; sleep 1; done
 mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe tests/bin/SOLRELIN.Tests.dll
